@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using Microsoft.WindowsMobile.Status;
 using Draridex.Mobile.Activation;
 using Draridex.Mobile.Info;
 using Draridex.Mobile.Activation.Forms;
@@ -343,9 +342,9 @@ namespace PDF_Scanner
             _splashScreenHandle = handle;
             zoomForm = new ZoomForm();
             smoothListbox.itemsPanel.Size = smoothListbox.Size;
-            // CodeBase gives the folder of the executable. AppPath always ends with a backslash,
-            // and captured pages go in its data subfolder.
-            AppPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\";
+            // Location gives the folder of the executable. AppPath always ends with the platform's
+            // separator, and captured pages go in its data subfolder.
+            AppPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
             if (!Directory.Exists(AppPath + "\\data\\"))
             {
                 // A failure to create the data folder is swallowed here. It comes back later as an
@@ -651,6 +650,11 @@ namespace PDF_Scanner
 
         }
 
+        private void menuItemActivate_Click(object sender, EventArgs e)
+        {
+            ShowActivation(false);
+        }
+
         private void MainForm_Activated(object sender, EventArgs e)
         {
         }
@@ -944,10 +948,11 @@ namespace PDF_Scanner
                 Application.DoEvents();
                 try
                 {
-                    // This removes items from the collection it is walking through. Any exception
-                    // ends the loop without a message, and some pages may be left behind.
-                    foreach (Page p in smoothListbox.Items)
+                    // The first page is removed until none is left. Any exception ends the loop
+                    // without a message.
+                    while (smoothListbox.Items.Count > 0)
                     {
+                        Page p = (Page)smoothListbox.Items[0];
                         p.pageFile.DeleteFiles();
                         this.smoothListbox.RemoveItemDirectly(p);
                     }

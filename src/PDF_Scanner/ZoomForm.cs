@@ -298,9 +298,10 @@ namespace PDF_Scanner
           velocityX = 0;
         if (((pictureBox.Top > 30) && distanceY > 0) || ((pictureBox.Bottom < this.Height - 30) && distanceY < 0))
           velocityY = 0;
-        // Coasting happens only while both axes move at least 1 px. Otherwise the snap-back below
-        // runs, and any remaining distance under 1 px becomes 0 when cast.
-        if(Math.Abs(distanceX) >= 1 && Math.Abs(distanceY) >= 1)
+        // Coasting goes on while either axis moves at least 1 px, so a straight fling coasts too.
+        // Otherwise the snap-back below runs, and any remaining distance under 1 px becomes 0 when
+        // cast.
+        if(Math.Abs(distanceX) >= 1 || Math.Abs(distanceY) >= 1)
         {
           ScrollItems((int)distanceX, (int)distanceY);
           return;

@@ -43,4 +43,15 @@ namespace PDF_Scanner.AlphaBlending
         /// </summary>
         Opaque = 0xFF
     }
+
+    /// <summary>
+    /// The BLENDFUNCTION that AlphaBlend takes: operation, flags, constant alpha and alpha format.
+    /// </summary>
+    public struct BlendFunction
+    {
+        public byte BlendOp;
+        public byte BlendFlags;
+        public SourceConstantAlpha SourceConstantAlpha;
+        public byte AlphaFormat;
+    }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Drawing;
 using PDF_Scanner.AlphaBlending;
+using PDF_Scanner.AlphaBlending.Native;
 using System.Runtime.InteropServices;
 
 namespace PDF_Scanner.AlphaBlending
@@ -27,15 +28,15 @@ namespace PDF_Scanner.AlphaBlending
         }
 
         /// <summary>
-        /// The stream must actually be a MemoryStream, or the cast throws. The stream is disposed
-        /// afterwards, and GetBuffer may include unused bytes past its length.
+        /// Reads any stream to its end into a buffer, such as a manifest resource stream. The
+        /// stream is disposed afterwards.
         /// </summary>
         public bool CreateImageFromSteam(System.IO.Stream Stream, out IImage Image)
         {
             // 读入到byte[]
-            using (System.IO.MemoryStream ReadingStream = (System.IO.MemoryStream)Stream)
+            using (Stream)
             {
-                return this.CreateImageFromBuffer(ReadingStream.GetBuffer(), out Image);
+                return this.CreateImageFromBuffer(Draridex.Mobile.HelperMethods.Files.ReadToEnd(Stream, 0), out Image);
             }
         }
 

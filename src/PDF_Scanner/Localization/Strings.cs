@@ -33,7 +33,7 @@ namespace PDF_Scanner.Localization
     }
 
     /// <summary>
-    /// This is the folder of the running assembly with a trailing backslash, worked out once and
+    /// This is the folder of the running assembly with a trailing separator, worked out once and
     /// cached.
     /// </summary>
     private static string AppPath
@@ -42,7 +42,7 @@ namespace PDF_Scanner.Localization
       {
         if (_AppPath == null)
         {
-          _AppPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase) + @"\";
+          _AppPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + Path.DirectorySeparatorChar;
         }
         return _AppPath;
       }

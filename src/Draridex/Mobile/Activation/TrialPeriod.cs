@@ -44,9 +44,7 @@ namespace Draridex.Mobile.Activation
 
 		public bool InTrial
 		{
-			// This is also true when Count is -1 (no key or unreadable), 0 (expired or out of
-			// range) or above MaxCount. Those values all count as in trial here.
-			get { int a = this.Count; return (a <= 1) || (a > this.MaxCount); }
+			get { int a = this.Count; return (a > 1) && (a <= this.MaxCount); }
 		}
 
 		public int Count

@@ -4,26 +4,6 @@ using System.Runtime.InteropServices;
 
 namespace TaldeFen.Communication.RIL
 {
-	#region call related enums
-	/// <summary>
-	/// 	Defines a call's type.
-	/// </summary>
-	public enum CallType
-	{
-		None = 0, 
-
-		/// <summary>
-		/// A mobile to mobile call
-		/// </summary>
-		Cellular,
-
-		/// <summary>
-		/// A mobile to landtone call
-		/// </summary>
-		Landline
-	}
-	#endregion
-
 	/// <summary>
 	/// Represents a GSM call.
 	/// </summary>

@@ -232,6 +232,97 @@ namespace TaldeFen.Communication.RIL.Native
     };
 
     /**
+    * This is the equipment information structure (ril.h RILEQUIPMENTINFO).
+    * @member cbSize The size, in bytes, of the RILEQUIPMENTINFO structure.
+    * @member dwParams The DWORD flags each member of the structure (RIL_PARAM_EI_*).
+    * @member szManufacturer The null-terminated manufacturer name.
+    * @member szModel The null-terminated model name.
+    * @member szRevision The null-terminated revision.
+    * @member szSerialNumber The null-terminated serial number (the IMEI on GSM radios).
+    */
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+    public struct RILEQUIPMENTINFO
+    {
+        /// <summary>
+        /// The strings are char arrays in ril.h, so each takes MAXLENGTH_EQUIPINFO (128) bytes
+        /// inline.
+        /// </summary>
+        internal uint cbSize;
+        internal uint dwParams;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = RILNative.MAXLENGTH_EQUIPINFO)]
+        internal string szManufacturer;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = RILNative.MAXLENGTH_EQUIPINFO)]
+        internal string szModel;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = RILNative.MAXLENGTH_EQUIPINFO)]
+        internal string szRevision;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = RILNative.MAXLENGTH_EQUIPINFO)]
+        internal string szSerialNumber;
+
+        public string SerialNumber
+        {
+            get { return szSerialNumber; }
+        }
+
+        /// <summary>
+        /// RIL fills cbSize, so a default struct (no answer) reads false.
+        /// </summary>
+        public bool Initialized
+        {
+            get { return cbSize != 0; }
+        }
+    }
+
+    /**
+    * This is the equipment state structure (ril.h RILEQUIPMENTSTATE).
+    * @member cbSize The size, in bytes, of the RILEQUIPMENTSTATE structure.
+    * @member dwParams The DWORD flags each member of the structure (RIL_PARAM_EQUIPMENTSTATE_*).
+    * @member dwRadioSupport The radio support state.
+    * @member dwEqState The equipment state.
+    * @member dwReadyState The ready state flags (RIL_EQUIPMENT_READY_STATE).
+    */
+    [StructLayout(LayoutKind.Sequential)]
+    public struct RILEQUIPMENTSTATE
+    {
+        internal uint cbSize;
+        internal uint dwParams;
+        internal uint dwRadioSupport;
+        internal uint dwEqState;
+        internal uint dwReadyState;
+
+        /// <summary>
+        /// RIL fills cbSize, so a default struct (no answer) reads false.
+        /// </summary>
+        public bool Initialized
+        {
+            get { return cbSize != 0; }
+        }
+    }
+
+    /**
+    * This is the operator names structure (ril.h RILOPERATORNAMES).
+    * @member cbSize The size, in bytes, of the RILOPERATORNAMES structure.
+    * @member dwParams The DWORD flags each member of the structure (RIL_PARAM_ON_*).
+    * @member szLongName The null-terminated long operator name.
+    * @member szShortName The null-terminated short operator name.
+    * @member szNumName The null-terminated numeric operator name.
+    * @member szCountryCode The null-terminated country code.
+    */
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi)]
+    internal struct RILOPERATORNAMES
+    {
+        internal uint cbSize;
+        internal uint dwParams;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = RILNative.MAXLENGTH_OPERATOR_LONG)]
+        internal string szLongName;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = RILNative.MAXLENGTH_OPERATOR_SHORT)]
+        internal string szShortName;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = RILNative.MAXLENGTH_OPERATOR_NUMERIC)]
+        internal string szNumName;
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = RILNative.MAXLENGTH_OPERATOR_COUNTRY_CODE)]
+        internal string szCountryCode;
+    }
+
+    /**
     * This enum defines the possible values for the dwCmdType member of the RILCMDDATA structure.
     */
     internal enum RIL_CMD_TYPE
@@ -279,6 +370,22 @@ namespace TaldeFen.Communication.RIL.Native
         NOANSWER = 6,
         CALLABORTED = 7
     };
+
+    /// <summary>
+    /// A pending request: the command id RIL returned, what was asked, and the result once the
+    /// result callback has answered. Type goes back to NONE when the answer arrives.
+    /// </summary>
+    internal struct RIL_CMD
+    {
+        internal int Id;
+        internal RIL_CMD_TYPE Type;
+        internal RIL_RESULT Result;
+
+        /// <summary>
+        /// No request: Id 0, Type NONE and a Result that is not OK.
+        /// </summary>
+        internal static readonly RIL_CMD Empty = new RIL_CMD();
+    }
 
     /// <summary>
     /// This is the enum of commands that can be sent to a call.
