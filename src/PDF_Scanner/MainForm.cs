@@ -462,7 +462,7 @@ namespace PDF_Scanner
                     PageFile pageFile = new PageFile(path);
                     //Dodavanje slike kao nova stranica u panel
                     
-                    Page page = new Page(this.Size, pageFile);
+                    Page page = new Page(this.ClientSize, pageFile);
                     smoothListbox.AddItem(page);
                     
                     //Micanje itemsPanel-a prema gore za velicinu visine
@@ -998,7 +998,8 @@ namespace PDF_Scanner
                 // is opened.
                 if (url.Length > 0)
                 {
-                    Process.Start(url, null);
+                    // Mono 6.8 never hands a URL given to Process.Start on to xdg-open, so xdg-open is started itself.
+                    Process.Start("xdg-open", url);
                 }
             }
         }

@@ -46,7 +46,7 @@ namespace PDF_Scanner
         {
           long filePos = 0;
           int size;
-          filePos += Write(file, Encoding.ASCII.GetBytes("%PDF-1.4\r%\xE2\xE3\xCF\xD3\r\n"));
+          filePos += Write(file, Encoding.GetEncoding("iso-8859-1").GetBytes("%PDF-1.4\r%\xE2\xE3\xCF\xD3\r\n"));
           filePos += Write(file, catalog.GetCatalogDict(pageTree.objectNum, filePos, out size));
           filePos += Write(file, pageTree.GetBytes("{0} 0 obj<</Type /Pages/Count {1}/Kids [{2}]>>\rendobj\r", filePos, out size, pages.Count, kids.ToString().Trim()));
 

@@ -61,9 +61,22 @@ namespace PDF_Scanner
             foreach (Control control in itemsPanel.Controls)
             {
                 Page page = control as Page;
-                page.Resize(this.Parent.Size);
+                page.Resize(this.Parent.ClientSize);
             }
             LayoutItems();
+        }
+
+        /// <summary>
+        /// Up and Down are not used to move the focus between the pages, so that they reach the
+        /// form's KeyDown, which selects the page.
+        /// </summary>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (keyData == Keys.Up || keyData == Keys.Down)
+            {
+                return false;
+            }
+            return base.ProcessDialogKey(keyData);
         }
 
         private void MouseDownHandler(object sender, MouseEventArgs e)

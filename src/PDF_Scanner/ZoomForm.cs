@@ -127,7 +127,7 @@ namespace PDF_Scanner
       mouseMoveEventHandler = new MouseEventHandler(MouseMoveHandler);
       this.BackColor = MainForm.backColor;
       this.buttonZoomOut.SetRectangle(new Rectangle(0, 0, Properties.Resources.zoom1.Width * MainForm.dpiFactor, Properties.Resources.zoom1_over.Height * MainForm.dpiFactor));
-      this.buttonZoomOut.Location = new Point(this.Width - this.buttonZoomOut.Width, 0);
+      this.buttonZoomOut.Location = new Point(this.ClientSize.Width - this.buttonZoomOut.Width, 0);
 		}
 
     /// <summary>
@@ -263,9 +263,9 @@ namespace PDF_Scanner
       if(offsetX == 0 && offsetY == 0) return;
  
       SuspendLayout();
-      if (((pictureBox.Left > 30) && offsetX > 0) || ((pictureBox.Right < this.Width -30) && offsetX < 0))
+      if (((pictureBox.Left > 30) && offsetX > 0) || ((pictureBox.Right < this.ClientSize.Width -30) && offsetX < 0))
         offsetX = 0;
-      if (((pictureBox.Top > 30) && offsetY > 0) || ((pictureBox.Bottom < this.Height - 30) && offsetY < 0))
+      if (((pictureBox.Top > 30) && offsetY > 0) || ((pictureBox.Bottom < this.ClientSize.Height - 30) && offsetY < 0))
         offsetY = 0;
       
       pictureBox.Left += offsetX;
@@ -294,9 +294,9 @@ namespace PDF_Scanner
         float time = Animation.Interval / 1000.0f;
         float distanceX = time * velocityX;
         float distanceY = time * velocityY;
-        if (((pictureBox.Left > 30) && distanceX > 0) || ((pictureBox.Right < this.Width - 30) && distanceX < 0))
+        if (((pictureBox.Left > 30) && distanceX > 0) || ((pictureBox.Right < this.ClientSize.Width - 30) && distanceX < 0))
           velocityX = 0;
-        if (((pictureBox.Top > 30) && distanceY > 0) || ((pictureBox.Bottom < this.Height - 30) && distanceY < 0))
+        if (((pictureBox.Top > 30) && distanceY > 0) || ((pictureBox.Bottom < this.ClientSize.Height - 30) && distanceY < 0))
           velocityY = 0;
         // Coasting goes on while either axis moves at least 1 px, so a straight fling coasts too.
         // Otherwise the snap-back below runs, and any remaining distance under 1 px becomes 0 when
@@ -313,17 +313,17 @@ namespace PDF_Scanner
           // the later one wins.
           distanceX = -Math.Max(1, (int)(snapBackFactor * (float)(pictureBox.Left)));
         }
-        if(pictureBox.Right < this.Width)
+        if(pictureBox.Right < this.ClientSize.Width)
         {
-          distanceX = Math.Max(1, (int)(snapBackFactor * (float)(this.Width - pictureBox.Right)));
+          distanceX = Math.Max(1, (int)(snapBackFactor * (float)(this.ClientSize.Width - pictureBox.Right)));
         }
         if(pictureBox.Top > 0)
         {
           distanceY = -Math.Max(1, (int)(snapBackFactor * (float)(pictureBox.Top)));
         }
-        if(pictureBox.Bottom < this.Height)
+        if(pictureBox.Bottom < this.ClientSize.Height)
         {
-          distanceY = Math.Max(1, (int)(snapBackFactor * (float)(this.Height - pictureBox.Bottom)));
+          distanceY = Math.Max(1, (int)(snapBackFactor * (float)(this.ClientSize.Height - pictureBox.Bottom)));
         }
         ScrollItems((int)distanceX, (int)distanceY);
       }
@@ -399,12 +399,12 @@ namespace PDF_Scanner
     {
       // Keeps the button pinned to the top-right corner after either the button or the form
       // resizes.
-      this.buttonZoomOut.Location = new Point(this.Width - this.buttonZoomOut.Width, 0);
+      this.buttonZoomOut.Location = new Point(this.ClientSize.Width - this.buttonZoomOut.Width, 0);
     }
 
     private void ZoomForm_Resize(object sender, EventArgs e)
     {
-      this.buttonZoomOut.Location = new Point(this.Width - this.buttonZoomOut.Width, 0);
+      this.buttonZoomOut.Location = new Point(this.ClientSize.Width - this.buttonZoomOut.Width, 0);
     }
 	}
 }

@@ -50,6 +50,11 @@ namespace Microsoft.WindowsMobile.Forms
                 using (Image seen = Image.FromFile(dialog.FileName))
                 using (Bitmap still = new Bitmap(Resolution.Width, Resolution.Height))
                 {
+                    // A phone held upright sees a tall page turned a quarter left in its wide frame.
+                    if ((seen.Height > seen.Width) != (still.Height > still.Width))
+                    {
+                        seen.RotateFlip(RotateFlipType.Rotate270FlipNone);
+                    }
                     using (Graphics g = Graphics.FromImage(still))
                     {
                         g.DrawImage(seen, new Rectangle(0, 0, still.Width, still.Height));

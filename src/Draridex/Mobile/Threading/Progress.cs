@@ -141,7 +141,10 @@ namespace Draridex.Mobile.Threading
         {
             if (Changed == null)
             {
-                lock (_Lock) { _PendingData.Add(value); }
+                lock (_Lock)
+                {
+                    if (!_Disposed) { _PendingData.Add(value); }
+                }
                 return;
             }
             Raise(ProgressState.Data, new ProgressEventArgs(_Step, value));

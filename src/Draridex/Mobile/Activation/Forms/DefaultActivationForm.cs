@@ -153,7 +153,8 @@ namespace Draridex.Mobile.Activation.Forms
         private void buttonBuy_Click(object sender, EventArgs e)
         {
             LicenseActivator.InitialiazeUrls(_Args.ProductCode, _Args.ProductName, _Args.ProductLang, _Args.PartnerCode, _Args.ProductVersion, _Args.DeviceSerialNumber, _Args.StatisticsFilename, _Args.SupportsBuy);
-            Process.Start(LicenseActivator.BuyOnlineUrl, null);
+            // Mono 6.8 never hands a URL given to Process.Start on to xdg-open, so xdg-open is started itself.
+            Process.Start("xdg-open", LicenseActivator.BuyOnlineUrl);
         }
     }
 }
