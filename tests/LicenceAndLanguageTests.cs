@@ -176,10 +176,44 @@ namespace PDF_Scanner.Tests
             }
         }
 
+        [Fact]
+        public void AboutShowsPictureNameAndVersionAndBackReturnsToTheMainForm()
+        {
+            Ui.ResetPhone();
+            Ui.Run(() =>
+            {
+                MainForm form = Start();
+                Bitmap picture = null;
+                string name = null;
+                List<Form> seen = Ui.WithDialogs(() => Ui.Click(form, "menuItemAbout"), f =>
+                {
+                    picture = new Bitmap(Ui.Field<PictureBox>(f, "pictureBox").Image);
+                    name = Ui.Field<Label>(f, "labelName").Text;
+                    Ui.Click(f, "menuItemBack");
+                    return true;
+                });
+                Assert.IsType<AboutForm>(Assert.Single(seen));
+                Assert.True(seen[0].IsDisposed);
+                Assert.Equal("PDF Scanner\r\n" + typeof(MainForm).Assembly.GetName().Version, name);
+                Bitmap expected = (Bitmap)typeof(MainForm).Assembly.GetType("PDF_Scanner.Properties.Resources").GetProperty("pdfscanner", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+                Assert.Equal(expected.Size, picture.Size);
+                for (int x = 0; x < expected.Width; x++)
+                {
+                    for (int y = 0; y < expected.Height; y++)
+                    {
+                        Assert.Equal(expected.GetPixel(x, y), picture.GetPixel(x, y));
+                    }
+                }
+                Assert.False(form.IsDisposed);
+                Assert.True(form.Visible);
+                form.Close();
+            });
+        }
+
         /// <summary>
         /// The "b" entry of a statistics text: the seconds of use.
         /// </summary>
-        private static int Uptime(string stats)
+        internal static int Uptime(string stats)
         {
             return int.Parse(stats.Split(';')[1].Substring(2));
         }

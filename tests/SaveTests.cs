@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Draridex.Mobile.Activation;
@@ -220,6 +221,43 @@ namespace PDF_Scanner.Tests
                 Assert.Empty(form.smoothListbox.Items);
                 Assert.Equal(new List<string>(), files.FindAll(File.Exists));
                 form.Close();
+            });
+        }
+    }
+
+    public class ExitTests
+    {
+        [Fact]
+        public void ExitAsksThenCountsTheUptimeRemovesEveryPageAndItsFilesAndCloses()
+        {
+            Ui.ResetPhone();
+            Ui.Run(() =>
+            {
+                MainForm form = SavePages.Start();
+                List<string> files = new List<string>();
+                foreach (Color color in new[] { Color.Red, Color.Green })
+                {
+                    CameraScan.Scan(form, CameraScan.Picture(color, 400, 300));
+                }
+                foreach (Page page in form.smoothListbox.Items)
+                {
+                    files.AddRange(new[] { page.pageFile.NameBig, page.pageFile.NameSmall, page.pageFile.NameBig + "b" });
+                }
+                Assert.Equal(6, files.FindAll(File.Exists).Count);
+
+                List<Form> seen = Ui.WithDialogs(() => Ui.Click(form, "menuItemExit"), f => Ui.Press(f, "No"));
+                Assert.Equal("Are you sure you want to exit?", SavePages.Message(Assert.Single(seen)));
+                Assert.False(form.IsDisposed);
+                Assert.Equal(2, form.smoothListbox.Items.Count);
+                Assert.True(files.TrueForAll(File.Exists));
+
+                // Three seconds of use, to be counted into the statistics on the way out.
+                typeof(MainForm).GetField("startTick", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, Environment.TickCount - 3000);
+                string stats = File.ReadAllText(MainForm.AppPath + "\\pdfscanner.sts");
+                Assert.Single(Ui.WithDialogs(() => Ui.Click(form, "menuItemExit"), f => Ui.Press(f, "Yes")));
+                Assert.True(form.IsDisposed);
+                Assert.Equal(new List<string>(), files.FindAll(File.Exists));
+                Assert.True(LicenceAndLanguageTests.Uptime(File.ReadAllText(MainForm.AppPath + "\\pdfscanner.sts")) >= LicenceAndLanguageTests.Uptime(stats) + 3);
             });
         }
     }
