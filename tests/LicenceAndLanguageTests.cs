@@ -257,5 +257,47 @@ namespace PDF_Scanner.Tests
             }
             Ui.ResetPhone();
         }
+
+        [Fact]
+        public void ResourceManagerHandsOverStringsAndIconsOfItsOwnFilesAlsoAsynchronously()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "resources-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            using (Bitmap bitmap = new Bitmap(16, 16))
+            using (Icon icon = Icon.FromHandle(bitmap.GetHicon()))
+            using (System.Resources.ResourceWriter writer = new System.Resources.ResourceWriter(Path.Combine(dir, "Icons.resources")))
+            {
+                writer.AddResource("Scanner", new Icon(icon, 16, 16));
+            }
+            PDF_Scanner.Localization.Resources.ResourceManager icons = PDF_Scanner.Localization.Resources.ResourceManager.LoadFileBasedResources("Icons", dir, "en");
+            PDF_Scanner.Localization.Resources.ResourceManager texts = PDF_Scanner.Localization.Resources.ResourceManager.LoadFileBasedResources("Language.en", Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "en");
+            try
+            {
+                using (Icon icon = icons.GetIcon("Scanner"))
+                {
+                    Assert.Equal(new Size(16, 16), icon.Size);
+                }
+                List<object> given = new List<object>();
+                System.Threading.CountdownEvent done = new System.Threading.CountdownEvent(2);
+                texts.GetStringAsync("Send_Via_Email", delegate(object value) { lock (given) given.Add(value); done.Signal(); });
+                icons.GetIconAsync("Scanner", delegate(object value) { lock (given) given.Add(value); done.Signal(); });
+                Assert.True(done.Wait(5000));
+                Assert.Contains("Send via Email", given);
+                Assert.Single(given.FindAll(value => value is Icon));
+            }
+            finally
+            {
+                icons.Dispose();
+                texts.Dispose();
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void StringInBetweenKeepsWhatFollowsTheEndMarker()
+        {
+            Assert.Equal(new[] { "b", "c;d" }, Draridex.Mobile.HelperMethods.String.GetStringInBetween("<", ">", "a<b>c;d", false, false));
+            Assert.Equal(new[] { "<b>", "c;d" }, Draridex.Mobile.HelperMethods.String.GetStringInBetween("<", ">", "a<b>c;d", true, true));
+        }
     }
 }

@@ -10,6 +10,40 @@ namespace PDF_Scanner.Tests
 {
     public class PageTests
     {
+        private sealed class PlacedItem : Label, IExtendedListItem
+        {
+            public int Place = -1;
+
+            public void PositionChanged(int index)
+            {
+                Place = index;
+            }
+        }
+
+        [Fact]
+        public void ListItemsAreToldTheirPlaceWhenAddedAndMoved()
+        {
+            Ui.Run(() =>
+            {
+                using (SmoothListbox list = new SmoothListbox())
+                {
+                    PlacedItem[] items = { new PlacedItem(), new PlacedItem(), new PlacedItem() };
+                    foreach (PlacedItem item in items)
+                    {
+                        list.AddItem(item);
+                        Assert.Equal(list.Items.IndexOf(item), item.Place);
+                    }
+                    list.MoveItemToLeft(items[2]);
+                    list.MoveItemToRight(items[0]);
+                    foreach (PlacedItem item in items)
+                    {
+                        Assert.Equal(list.Items.IndexOf(item), item.Place);
+                    }
+                    Assert.Equal(new[] { 1, 2, 0 }, new[] { items[0].Place, items[1].Place, items[2].Place });
+                }
+            });
+        }
+
         [Fact]
         public void PageMenuTurnsShadesResetsMovesAndDeletesThePage()
         {

@@ -37,6 +37,11 @@ namespace PDF_Scanner.Tests
                 radio.StartListeningThread();
                 Assert.True(rang.WaitOne(5000), "no incoming call");
                 Assert.Equal(Caller, call.CallerID);
+                // Once a poll has listed the call, other replies must not read as "no calls".
+                Thread.Sleep(1000);
+                Assert.True(radio.IsRadioPresent);
+                Assert.Equal("001010000000001", radio.SubscriberNumber);
+                Assert.Null(disconnected);
                 call.HangUp();
                 // The library reports the disconnect at the latest about 3 s after HangUp.
                 Assert.True(ended.WaitOne(10000), "no disconnect");

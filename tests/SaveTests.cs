@@ -147,6 +147,22 @@ namespace PDF_Scanner.Tests
         }
 
         [Fact]
+        public void ColourOperandsTakeAPointUnderACommaCulture()
+        {
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                ColorSpec color = new ColorSpec(128, 0, 255);
+                Assert.Equal(new[] { "0.502", "0", "1" }, new[] { color.red, color.green, color.blue });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void CreatePdfIsFalseWhenAPageCannotBeRead()
         {
             string path = Path.Combine(Path.GetTempPath(), "SaveTests-" + Guid.NewGuid().ToString("N") + ".pdf");

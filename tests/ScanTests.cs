@@ -201,6 +201,37 @@ namespace PDF_Scanner.Tests
         }
 
         [Fact]
+        public void ScanAfterADeleteKeepsTheOtherPagesPhoto()
+        {
+            Ui.ResetPhone();
+            Ui.Run(() =>
+            {
+                using (MainForm form = new MainForm(IntPtr.Zero))
+                {
+                    try
+                    {
+                        form.Show();
+                        Ui.Pump(300);
+                        CameraScan.Scan(form, CameraScan.Picture(Color.Red, 400, 300));
+                        CameraScan.Scan(form, CameraScan.Picture(Color.Blue, 400, 300));
+                        form.smoothListbox.RemoveItem(form.smoothListbox.Items[0], false);
+                        CameraScan.Scan(form, CameraScan.Picture(Color.Lime, 400, 300));
+
+                        Page blue = (Page)form.smoothListbox.Items[0];
+                        Page green = (Page)form.smoothListbox.Items[1];
+                        Assert.NotEqual(blue.pageFile.NameBig, green.pageFile.NameBig);
+                        Assert.True(CameraScan.Pixel(blue.pageFile.NameBig, 480, 640).B > 200);
+                        Assert.True(CameraScan.Pixel(green.pageFile.NameBig, 480, 640).G > 200);
+                    }
+                    finally
+                    {
+                        CameraScan.CleanUp(form);
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void CancelInTheCameraAddsNoPage()
         {
             Ui.ResetPhone();

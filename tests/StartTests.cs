@@ -22,5 +22,21 @@ namespace PDF_Scanner.Tests
                 }
             });
         }
+
+        [Fact]
+        public void MainFormComesUpInEnglishUnderACultureWithNoName()
+        {
+            Ui.ResetPhone();
+            Ui.Run(() =>
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+                using (MainForm form = new MainForm(IntPtr.Zero))
+                {
+                    form.Show();
+                    Assert.Equal("Send via Email", form.Menu.MenuItems[1].MenuItems[1].Text);
+                }
+            });
+            Ui.ResetPhone();
+        }
     }
 }

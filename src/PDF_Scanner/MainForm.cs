@@ -412,7 +412,7 @@ namespace PDF_Scanner
             try
             {
                 // The project holds at most 20 pages. Because the limit is 20, fileNumber stays
-                // between 1 and 20. That gives two-digit names from page01.jpg to page20.jpg.
+                // under 40. That gives two-digit names from page01.jpg upward.
                 if (smoothListbox.Items.Count >= 20)
                 {
                     MessageBox.Show(Localization.Strings.Language.GetString(Localization.Strings.Max_Pages), Localization.Strings.Language.GetString(Localization.Strings.Warning), MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
@@ -420,7 +420,9 @@ namespace PDF_Scanner
                 }
                 // The next file number is Count + 1, and numbers under 10 get a leading zero, so 3
                 // becomes "03". This keeps the names in page order when they are sorted as text.
+                // After a delete Count + 1 may still be a page's file, so the next free one is taken.
                 int fileNumber = smoothListbox.Items.Count+1;
+                while (File.Exists(AppPath + "data" + "\\" + "page" + fileNumber.ToString("00") + ".jpg")) fileNumber++;
                 string strFileName;
                 if (fileNumber < 10)
                 {
@@ -476,6 +478,10 @@ namespace PDF_Scanner
                     // panel up so that only the newest page stays in view. With 4 pages in a panel
                     // 1200 high, Top = 300 - 1200 = -900.
                     this.smoothListbox.itemsPanel.Top = smoothListbox.itemsPanel.Height / smoothListbox.Items.Count - smoothListbox.itemsPanel.Height;
+                }
+                else
+                {
+                    scanDialog.Dispose();
                 }
                 
              
@@ -856,7 +862,7 @@ namespace PDF_Scanner
                 }
                 Cursor.Current = Cursors.Default;
             }
-
+            saveDialog.Dispose();
         }
 
         private void menuItemSend_Click(object sender, EventArgs e)
@@ -949,7 +955,7 @@ namespace PDF_Scanner
                 try
                 {
                     // The first page is removed until none is left. Any exception ends the loop
-                    // without a message.
+                    // and is reported, as pages may remain.
                     while (smoothListbox.Items.Count > 0)
                     {
                         Page p = (Page)smoothListbox.Items[0];
@@ -959,7 +965,7 @@ namespace PDF_Scanner
                 }
                 catch
                 {
- 
+                    MessageBox.Show(Localization.Strings.Language.GetString(Localization.Strings.Error));
                 }
                 Cursor.Current = Cursors.Default;
             }

@@ -283,7 +283,11 @@ namespace PDF_Scanner
             this.PicBox.Top = (this.Size.Height - this.PicBox.Height) / 2;
             this.PicBox.Left = (this.Size.Width - this.PicBox.Width) / 2;
 
+            Image previous = this.image;
             this.image = new Bitmap(this.PicBox.Width, this.PicBox.Height);
+            // While a thread still paints (forceRepaint), it may read the old picture, which is
+            // then left to the collector.
+            if (previous != null && !forceRepaint) previous.Dispose();
 
             if (withLoadingTag)
             {
@@ -310,13 +314,11 @@ namespace PDF_Scanner
             try
             {
                 // Thumbnail building is serialized through the shared MainForm.threadsRunning
-                // counter. The check and the increment are two separate steps, not one atomic
-                // operation.
-                while (MainForm.threadsRunning > 0)
+                // counter, which is checked and taken in one atomic step.
+                while (Interlocked.CompareExchange(ref MainForm.threadsRunning, 1, 0) != 0)
                 {
                     Thread.Sleep(50);
                 }
-                MainForm.threadsRunning += 1;
                 Bitmap tn;
 
                 // On the first load, the large file is shrunk and stored upright, and the 240x320
@@ -325,14 +327,14 @@ namespace PDF_Scanner
                 {
                     // Load fresh file
                     Bitmap originalFile = new Bitmap(this.pageFile.NameBig);
-                    // Anything larger than 1280 on either side is rescaled to a fixed 1280x960 and
-                    // written back over the large file. The aspect ratio is not preserved.
+                    // Anything larger than 1280 on either side is rescaled to a fixed 1280x960, or
+                    // 960x1280 when taller than wide, and written back over the large file.
                     if ((originalFile.Height > 1280) || (originalFile.Width > 1280))
                     {
-                        Bitmap buffer = new Bitmap(1280, 960);
+                        Bitmap buffer = originalFile.Height > originalFile.Width ? new Bitmap(960, 1280) : new Bitmap(1280, 960);
                         Graphics drip = Graphics.FromImage(buffer);
                         drip.DrawImage(originalFile,
-                            new Rectangle(0, 0, 1280, 960),
+                            new Rectangle(0, 0, buffer.Width, buffer.Height),
                             new Rectangle(0, 0, originalFile.Width, originalFile.Height),
                             GraphicsUnit.Pixel);
                         drip.Dispose();
@@ -345,7 +347,7 @@ namespace PDF_Scanner
                     // always portrait.
                     if ((originalFile.Width > (originalFile.Height)))
                     {
-                        Bitmap newTN = new Bitmap(Rotator.RotateImage(90, originalFile));
+                        Bitmap newTN = Rotator.RotateImage(90, originalFile);
                         originalFile.Dispose();
                         newTN.Save(this.pageFile.NameBig, ImageFormat.Jpeg);
                         originalFile = newTN;
@@ -372,13 +374,13 @@ namespace PDF_Scanner
                     {
                         // Do rotate onto the big one
                         Bitmap originalFile = new Bitmap(this.pageFile.NameBig);
-                        Bitmap newTN = new Bitmap(Rotator.RotateImage(270, originalFile));
+                        Bitmap newTN = Rotator.RotateImage(270, originalFile);
                         originalFile.Dispose();
                         newTN.Save(this.pageFile.NameBig, ImageFormat.Jpeg);
                         originalFile = newTN;
 
                         // Then do the thumbnail
-                        tn = new Bitmap(Resizer.ResizeBitmap(originalFile, 320));
+                        tn = Resizer.ResizeBitmap(originalFile, 320);
                         originalFile.Dispose();
                         tn.Save(this.pageFile.NameSmall, ImageFormat.Jpeg);
 
@@ -393,7 +395,8 @@ namespace PDF_Scanner
                             brightness *= 20;
                             try
                             {
-                                Bitmap originalFile = new Bitmap(pageFile.NameBig);
+                                // Loaded from memory, so the file is free to be saved over below.
+                                Bitmap originalFile = new Bitmap(new MemoryStream(File.ReadAllBytes(pageFile.NameBig)));
                                 BitmapData imageData = originalFile.LockBits(new Rectangle(0, 0, originalFile.Width, originalFile.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
 
                                 unsafe
@@ -427,7 +430,7 @@ namespace PDF_Scanner
                                 
                                 originalFile.UnlockBits(imageData);
                                 originalFile.Save(pageFile.NameBig, ImageFormat.Jpeg);
-                                tn = new Bitmap(Resizer.ResizeBitmap(originalFile, 320));
+                                tn = Resizer.ResizeBitmap(originalFile, 320);
                                 originalFile.Dispose();
                                 tn.Save(pageFile.NameSmall, ImageFormat.Jpeg);
                                 this.brightness = 0;
@@ -492,13 +495,13 @@ namespace PDF_Scanner
                 // reloading the file.
                 this.initialized = true;
 
-                MainForm.threadsRunning -= 1;
                 this.Invoke(myDelegate, tnFormat);
+                MainForm.threadsRunning -= 1;
             }
             catch
             {
                 // Any failure passes a null bitmap to setImage. setImage treats that as low memory
-                // and removes the page.
+                // and removes the page. The counter is released here, once, on every failure.
                 MainForm.threadsRunning -= 1;
                 try
                 {
@@ -536,7 +539,9 @@ namespace PDF_Scanner
             }
 
             this.PicBox.SuspendLayout();
+            Image placeholder = this.image;
             this.image = bitmap;
+            placeholder.Dispose();
             this.labelLoading.Visible = false;
             painting = false;
         }
@@ -680,7 +685,10 @@ namespace PDF_Scanner
         private void menuItemRestore_Click(object sender, EventArgs e)
         {
             // Reset copies the backup file, named NameBig plus "b", over the large file. Clearing
-            // initialized makes the next paint redo the full first-load processing.
+            // initialized makes the next paint redo the full first-load processing. Like the
+            // other actions, it is ignored while a running paint still works on the files.
+            if (painting)
+                return;
             this.pageFile.orientation = Orientation.Portrait;
             File.Delete(this.pageFile.NameBig);
             File.Copy(this.pageFile.NameBig + "b", this.pageFile.NameBig);

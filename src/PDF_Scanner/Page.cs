@@ -26,9 +26,10 @@ namespace PDF_Scanner
       green1 = System.Math.Round((green1 / 255), 3);
       blue1 = System.Math.Round((blue1 / 255), 3);
 
-      red = (red1).ToString();
-      green = (green1).ToString();
-      blue = (blue1).ToString();
+      // PDF operands always take a point, whatever the culture's decimal separator.
+      red = (red1).ToString(System.Globalization.CultureInfo.InvariantCulture);
+      green = (green1).ToString(System.Globalization.CultureInfo.InvariantCulture);
+      blue = (blue1).ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
   }
 

@@ -165,7 +165,7 @@ namespace PDF_Scanner
             LayoutItems();
             if (control is IExtendedListItem)
             {
-                ((IExtendedListItem)control).PositionChanged(itemsPanel.Controls.Count);
+                ((IExtendedListItem)control).PositionChanged(itemsPanel.Controls.Count - 1);
             }
             Utils.SetHandlers(this, mouseDownEventHandler, mouseUpEventHandler, mouseMoveEventHandler);
         }
@@ -178,6 +178,7 @@ namespace PDF_Scanner
                 // Setting SelectedItem only sets pushAside, so the view then follows the moved
                 // item by animation.
                 itemsPanel.Controls.SetChildIndex(control, index - 1);
+                NotifyPositions();
                 LayoutItems();
                 SelectedItem -= 1;
             }
@@ -190,6 +191,7 @@ namespace PDF_Scanner
             {
                 // The next item takes this item's slot, which pushes this item one place down.
                 itemsPanel.Controls.SetChildIndex(Items[index + 1], index);
+                NotifyPositions();
                 LayoutItems();
                 SelectedItem += 1;
             }
@@ -322,9 +324,9 @@ namespace PDF_Scanner
                 }
                 else
                 {
-                    // Example: fraction -0.25 with Height 200 scrolls +16, back to the page
-                    // boundary.
-                    int step = (int)Math.Max(-1d, -(fraction * this.Height / 3d));
+                    // Example: fraction -0.25 with Height 200 scrolls +17, back to the page
+                    // boundary. Rounding up keeps the last 1 to 3 px from becoming a step of 0.
+                    int step = (int)Math.Ceiling(Math.Max(-1d, -(fraction * this.Height / 3d)));
                     ScrollItems(step);
                 }
             }
@@ -456,8 +458,9 @@ namespace PDF_Scanner
 
         private void InitializeComponent()
         {
+            this.components = new Container();
             this.itemsPanel = new Panel();
-            this.animationTimer = new Timer();
+            this.animationTimer = new Timer(this.components);
             this.SuspendLayout();
             // 
             // itemsPanel

@@ -148,22 +148,26 @@ namespace PDF_Scanner
         this.pictureBox.Left = this.pictureBox.Top = 0;
         // With dpiFactor 2, a 1000x1400 page becomes a 2000x2800 image.
         this.pictureBox.Image = new Bitmap(bitmap.Width * MainForm.dpiFactor, bitmap.Height * MainForm.dpiFactor);
-        Graphics g = Graphics.FromImage(pictureBox.Image);
-        Rectangle destRect = new Rectangle(0, 0, pictureBox.Size.Width, pictureBox.Size.Height);
+        using (Graphics g = Graphics.FromImage(pictureBox.Image))
+        {
+          Rectangle destRect = new Rectangle(0, 0, pictureBox.Size.Width, pictureBox.Size.Height);
 
-        g.DrawImage(
-              bitmap,
-              destRect,
-              new Rectangle(0, 0, bitmap.Width, bitmap.Height),
-              GraphicsUnit.Pixel);
-        g.Dispose();
+          g.DrawImage(
+                bitmap,
+                destRect,
+                new Rectangle(0, 0, bitmap.Width, bitmap.Height),
+                GraphicsUnit.Pixel);
+        }
         bitmap.Dispose();
         this.Show();
         GC.Collect();
       }
       catch
       {
-        // Out of memory.
+        // Out of memory. What the first try holds is freed before the retry; disposing twice
+        // does no harm.
+        if (bitmap != null) bitmap.Dispose();
+        if (pictureBox.Image != null) pictureBox.Image.Dispose();
         mf.ForceRelease();
         GC.Collect();
         // Records that MainForm dropped its resources, so zooming out must ask it to repaint.

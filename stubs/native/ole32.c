@@ -29,6 +29,8 @@ typedef struct {
 #define E_OUTOFMEMORY ((HRESULT)0x8007000E)
 #define CLASS_E_NOAGGREGATION ((HRESULT)0x80040110)
 #define REGDB_E_CLASSNOTREG ((HRESULT)0x80040154)
+/* BufferDisposalFlag: CoTaskMemFree memory is malloc'ed memory under Mono. */
+#define BufferDisposalFlagCoTaskMemFree 2
 
 /* The libgdiplus functions used here (status 0 is Ok). */
 typedef void GpImage;
@@ -179,7 +181,7 @@ static HRESULT factory_from_buffer(Object *self, const void *buffer, uint32_t si
 {
     Image *img;
     int status;
-    (void)self; (void)disposal;   /* the caller keeps its buffer: it is never freed here */
+    (void)self;   /* the buffer is copied, so one handed over with BufferDisposalFlagCoTaskMemFree is freed at once */
     if (!out) return E_POINTER;
     *out = NULL;
     if (!buffer || !size) return E_INVALIDARG;
@@ -192,6 +194,7 @@ static HRESULT factory_from_buffer(Object *self, const void *buffer, uint32_t si
     status = decode(img);
     if (status != 0 && status != GdiplusNotInitialized) { free(img); return E_FAIL; }
     *out = img;
+    if (disposal == BufferDisposalFlagCoTaskMemFree) free((void *)buffer);
     return S_OK;
 }
 

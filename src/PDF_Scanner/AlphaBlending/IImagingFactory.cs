@@ -19,7 +19,7 @@ namespace PDF_Scanner.AlphaBlending
         /// </summary>
         UInt32 CreateImageFromStream();
         UInt32 CreateImageFromFile([MarshalAs(UnmanagedType.LPWStr)] string filename, out IImage image);
-        UInt32 CreateImageFromBuffer([MarshalAs(UnmanagedType.LPArray)] byte[] buffer, UInt32 size, BufferDisposalFlag disposalFlag, out IImage image);
+        UInt32 CreateImageFromBuffer(IntPtr buffer, UInt32 size, BufferDisposalFlag disposalFlag, out IImage image);
     }
 
     /// <summary>

@@ -23,8 +23,16 @@ namespace PDF_Scanner.AlphaBlending
         public bool CreateImageFromBuffer(byte[] Buffer, out IImage Image)
         {
             // Returns true only when the native call returns HRESULT 0, S_OK. The Image out value
-            // is not checked here.
-            return (_Factory.CreateImageFromBuffer(Buffer, (UInt32)Buffer.Length, BufferDisposalFlag.BufferDisposalFlagNone, out Image) == 0);
+            // is not checked here. The image reads its buffer after this call, so it gets a copy
+            // in native memory, which it frees with CoTaskMemFree once it is released.
+            IntPtr native = Marshal.AllocCoTaskMem(Buffer.Length);
+            Marshal.Copy(Buffer, 0, native, Buffer.Length);
+            if (_Factory.CreateImageFromBuffer(native, (UInt32)Buffer.Length, BufferDisposalFlag.BufferDisposalFlagCoTaskMemFree, out Image) == 0)
+            {
+                return true;
+            }
+            Marshal.FreeCoTaskMem(native);
+            return false;
         }
 
         /// <summary>

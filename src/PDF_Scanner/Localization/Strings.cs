@@ -21,7 +21,8 @@ namespace PDF_Scanner.Localization
         RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"PDF Scanner",true); 
         // False means read-only, true = read&write
         if (regKey == null) regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"PDF Scanner");
-        return regKey.GetValue("Language", string.Empty).ToString();
+        using (regKey)
+          return regKey.GetValue("Language", string.Empty).ToString();
       }
       set
       {
@@ -95,8 +96,8 @@ namespace PDF_Scanner.Localization
                 if ( _Language == null) 
 				{
           string loc = System.Globalization.CultureInfo.CurrentCulture.Name;
-          // This assumes the culture name has at least two characters.
-          loc = loc[0] + "" + loc[1];
+          // The invariant culture has an empty name, which falls back to "en" below.
+          if (loc.Length >= 2) loc = loc[0] + "" + loc[1];
 
                     if (choosenLang != string.Empty)
                     {

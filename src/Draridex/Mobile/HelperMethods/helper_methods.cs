@@ -27,13 +27,15 @@ namespace Draridex.Mobile.HelperMethods
                 int iEnd = strSource.IndexOf(strEnd);
                 if (iEnd != -1)
                 {
+                    // The rest starts after strEnd, whether or not strEnd is included
+                    int iRest = iEnd + strEnd.Length;
                     // include the End string if desired
                     if (includeEnd)
                         iEnd += strEnd.Length;
                     result[0] = strSource.Substring(0, iEnd);
                     // advance beyond this segment
-                    if (iEnd + strEnd.Length < strSource.Length)
-                        result[1] = strSource.Substring(iEnd + strEnd.Length);
+                    if (iRest < strSource.Length)
+                        result[1] = strSource.Substring(iRest);
                 }
             }
             else
@@ -128,7 +130,7 @@ namespace Draridex.Mobile.HelperMethods
             FileStream fs = null;
             try
             {
-                fs = new FileStream(filename, FileMode.Open);
+                fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
                 fs.Position = 0;
                 return ReadToEnd(fs, initialLength);
             }

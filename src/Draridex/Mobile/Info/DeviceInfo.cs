@@ -59,6 +59,7 @@ namespace Draridex.Mobile.Info
             result = Tapi.lineNegotiateAPIVersion(lineApp, 0, 0x10004, 0x20000, out negotiatedVersion, out extensionId);
             if (result != 0)
             {
+                Tapi.lineShutdown(lineApp);
                 throw new ApplicationException(string.Format("lineNegotiateAPIVersion failed!\n\nError Code: {0}", result.ToString()));
             }
 
@@ -66,6 +67,7 @@ namespace Draridex.Mobile.Info
             result = Tapi.lineOpen(lineApp, 0, out line, negotiatedVersion, 0, IntPtr.Zero, 2, 4, IntPtr.Zero);
             if (result != 0)
             {
+                Tapi.lineShutdown(lineApp);
                 throw new ApplicationException(string.Format("lineOpen failed!\n\nError Code: {0}", result.ToString()));
             }
 

@@ -146,7 +146,8 @@ namespace Draridex.Mobile.Statistics
       get
       {
         string loc = CultureInfo.CurrentCulture.Name;
-        loc = loc[0] + "" + loc[1];
+        // The invariant culture has an empty name and counts as unknown.
+        if (loc.Length >= 2) loc = loc[0] + "" + loc[1];
         //check if a language is choosen in options menu
         if (Strings.choosenLang != string.Empty)
         {

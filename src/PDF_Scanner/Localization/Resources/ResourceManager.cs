@@ -221,12 +221,13 @@ namespace PDF_Scanner.Localization.Resources
         /// 
         /// </summary>
         /// <param name="name">Name of the resource.</param>
-        public void GetStringAsync(string name, string text)
+        /// <param name="text">Called with the string, on a pool thread.</param>
+        public void GetStringAsync(string name, Set text)
         {
             // Create my set text method
             Set _set = delegate(object obj)
             {
-                obj = GetString(name);
+                ((Set)obj)(GetString(name));
             };
 
             // Start an async operation to set the text property
@@ -245,7 +246,7 @@ namespace PDF_Scanner.Localization.Resources
             System.Drawing.Icon icon = null;
             try
             {
-                object oIcon = TaldeFenCore.GetObject(name);
+                object oIcon = GetObject(name);
                 if (oIcon != null && oIcon is System.Drawing.Icon)
                 {
                     icon = (System.Drawing.Icon)((System.Drawing.Icon)oIcon).Clone();
@@ -263,12 +264,13 @@ namespace PDF_Scanner.Localization.Resources
         /// 
         /// </summary>
         /// <param name="name">Name of the resource.</param>
-        public void GetIconAsync(string name, System.Drawing.Icon icon)
+        /// <param name="icon">Called with the icon, on a pool thread; it then owns the icon.</param>
+        public void GetIconAsync(string name, Set icon)
         {
             // Create my set icon method
             Set _set = delegate(object obj)
             {
-                obj = GetIcon(name);
+                ((Set)obj)(GetIcon(name));
             };
 
             // Start an async operation to set the icon property

@@ -65,9 +65,9 @@ namespace TaldeFen.Communication.RIL {
         {
             get
             {
-                // The null check outside the lock is only a shortcut; Initialize repeats the check
-                // under _lock before creating anything.
-                if (_Instance == null){ Initialize();}
+                // The check outside the lock is only a shortcut; Initialize repeats it under _lock
+                // before creating anything. A failed instance is tried again.
+                if (_Instance == null || !_Instance.Initialized){ Initialize();}
                 return _Instance;
             }
         }
@@ -129,6 +129,8 @@ namespace TaldeFen.Communication.RIL {
         {
             Thread threadGetCallerList = new Thread(this.GetCallerListThreadProc);
             threadGetCallerList.Priority = ThreadPriority.AboveNormal;
+            // A background thread does not keep the process alive when Dispose is never called.
+            threadGetCallerList.IsBackground = true;
             threadGetCallerList.Start();
         }
 
@@ -342,9 +344,10 @@ namespace TaldeFen.Communication.RIL {
                     }
                 }
 
-            // Every successful result, not just call-list replies, is parsed as a call list here;
-            // buffers smaller than one RILCALLINFO yield an empty list, which CallListChanged
-            // reads as all calls ended.
+            // Only the reply to the polled call list is a call list; other results carry other
+            // structures. An empty reply yields an empty list, which CallListChanged reads as all
+            // calls ended.
+            if (rilCmdCallList.Id != (int)hrCmdID) { return; }
             List<RILCALLINFO> newCallList = GetCallList(lpData, cbData);
             // Events fire only when the list differs from the last one seen, so the 500 ms polling
             // does not repeat them.
@@ -555,6 +558,7 @@ namespace TaldeFen.Communication.RIL {
             uint hrCmdID = RILNative.RIL_GetUserIdentity(hRil);
             if (hrCmdID > 0)
             {
+                rilCmdUserIdentityInfo.Result = RIL_RESULT.ERROR;
                 rilCmdUserIdentityInfo.Id = (int)hrCmdID;
                 rilCmdUserIdentityInfo.Type = RIL_CMD_TYPE.USERIDENTITY;
                 // Waits up to about 4 seconds in 100 ms steps for the result callback to clear
@@ -564,8 +568,7 @@ namespace TaldeFen.Communication.RIL {
                     if (rilCmdUserIdentityInfo.Type == RIL_CMD_TYPE.NONE) { break; }
                     Thread.Sleep(100);
                 }
-                // Result is not reset before a new request, so an OK left from an earlier request
-                // is read again if this one times out.
+                // Result is reset before each request, so a timeout never reads an earlier OK.
                 if (rilCmdUserIdentityInfo.Result == RIL_RESULT.OK)
                 {result = _userIdentityInfo;}
             }
@@ -584,6 +587,7 @@ namespace TaldeFen.Communication.RIL {
             uint hrCmdID = RILNative.RIL_GetEquipmentState(hRil); ;
             if (hrCmdID > 0)
             {
+                rilCmdEquipmentState.Result = RIL_RESULT.ERROR;
                 rilCmdEquipmentState.Id = (int)hrCmdID; 
                 rilCmdEquipmentState.Type = RIL_CMD_TYPE.EQUIPMENTSTATE;
                 for (int i = 0; i < 4000; i += 100)
@@ -611,6 +615,7 @@ namespace TaldeFen.Communication.RIL {
             uint hrCmdID = RILNative.RIL_GetEquipmentInfo(hRil);
             if (hrCmdID > 0)
             {
+                rilCmdEquipmentInfo.Result = RIL_RESULT.ERROR;
                 rilCmdEquipmentInfo.Id = (int)hrCmdID;
                 rilCmdEquipmentInfo.Type = RIL_CMD_TYPE.EQUIPMENTINFO;
                 for (int i = 0; i < 4000; i += 100)
@@ -664,7 +669,7 @@ namespace TaldeFen.Communication.RIL {
                 // Polls every 500 ms; the reply arrives in ResultCallback_new, which compares it
                 // with the previous list.
                 Thread.Sleep(500);
-                RILNative.RIL_GetCallList(hRil);
+                rilCmdCallList.Id = (int)RILNative.RIL_GetCallList(hRil);
             }
         }
         /// <summary>
