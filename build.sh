@@ -14,6 +14,7 @@ runner="$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
 work=$(mktemp -d)
 trap 'rm -rf "$work"' EXIT
 cd "$work"
+# No app domain of their own: Mono's unloading of one once hung the run after every test had passed.
 HOME="$work" LANG=en_US.UTF-8 LD_LIBRARY_PATH="$top/build" \
-  xvfb-run -a -s "-screen 0 800x600x24" mono "$runner" "$top/build/PDF_Scanner.Tests.dll" -parallel none -noshadow | tee "$work/log"
+  xvfb-run -a -s "-screen 0 800x600x24" mono "$runner" "$top/build/PDF_Scanner.Tests.dll" -parallel none -noshadow -noappdomain | tee "$work/log"
 awk '/Total: [0-9]+, Errors/ { gsub(",", ""); t = $3; e = $5; f = $7; s = $9; printf "%d passed, %d failed, %d skipped\n", t - e - f - s, e + f, s }' "$work/log"
