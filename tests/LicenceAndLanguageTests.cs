@@ -267,7 +267,7 @@ namespace PDF_Scanner.Tests
             using (Icon icon = Icon.FromHandle(bitmap.GetHicon()))
             using (System.Resources.ResourceWriter writer = new System.Resources.ResourceWriter(Path.Combine(dir, "Icons.resources")))
             {
-                writer.AddResource("Scanner", new Icon(icon, 16, 16));
+                writer.AddResource("Scanner", icon);
             }
             PDF_Scanner.Localization.Resources.ResourceManager icons = PDF_Scanner.Localization.Resources.ResourceManager.LoadFileBasedResources("Icons", dir, "en");
             PDF_Scanner.Localization.Resources.ResourceManager texts = PDF_Scanner.Localization.Resources.ResourceManager.LoadFileBasedResources("Language.en", Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "en");

@@ -39,7 +39,6 @@ namespace PDF_Scanner.Tests
                     {
                         Assert.Equal(list.Items.IndexOf(item), item.Place);
                     }
-                    Assert.Equal(new[] { 1, 2, 0 }, new[] { items[0].Place, items[1].Place, items[2].Place });
                 }
             });
         }

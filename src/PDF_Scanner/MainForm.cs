@@ -863,6 +863,7 @@ namespace PDF_Scanner
                 Cursor.Current = Cursors.Default;
             }
             saveDialog.Dispose();
+
         }
 
         private void menuItemSend_Click(object sender, EventArgs e)
