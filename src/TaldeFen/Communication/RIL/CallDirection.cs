@@ -6,6 +6,6 @@ namespace TaldeFen.Communication.RIL
     public enum CallDirection
     {
         Incoming = (int)RILNative.RIL_CALLDIR_INCOMING,
-        Outgoing = (int)RILNative.RIL_CALLDIR_OUTGkOING,
+        Outgoing = (int)RILNative.RIL_CALLDIR_OUTGOING,
     }
 }

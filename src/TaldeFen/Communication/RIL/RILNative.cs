@@ -295,7 +295,7 @@ namespace TaldeFen.Communication.RIL
         /// Referenced by CallDirection.Outgoing under this exact name, so renaming it means
         /// changing that enum too.
         /// </summary>
-        internal const uint RIL_CALLDIR_OUTGkOING = 0x00000002;
+        internal const uint RIL_CALLDIR_OUTGOING = 0x00000002;
 
         internal const uint CDMA_RADIOS = 0x0002B820;
         internal const uint GSM_RADIOS = 0x0206C7D8;
