@@ -63,8 +63,8 @@ namespace TaldeFen.Communication.RIL
 		public void HangUp()
 		{
 			//Call the RIL hangup method
-			uint RetValue = RILNative.RIL_ManageCalls(RILManaged.hRil, 
-				3u, 
+			RILNative.RIL_ManageCalls(RILManaged.hRil, 
+				RILNative.RIL_CALLCMD_RELEASECALL, 
 				this.CallID);
 
 			// The hang-up request is sent again on a background thread so the caller does not
@@ -82,8 +82,8 @@ namespace TaldeFen.Communication.RIL
 			{
 				// The request is sent 6 times at 500 ms intervals, about 3 s in total. The
 				// disconnected event then fires whatever the results were.
-				uint RetValue = RILNative.RIL_ManageCalls(RILManaged.hRil,
-				3u,
+				RILNative.RIL_ManageCalls(RILManaged.hRil,
+				RILNative.RIL_CALLCMD_RELEASECALL,
 				this.CallID);
 
 				Thread.Sleep(500);

@@ -101,7 +101,7 @@ namespace TaldeFen.Communication.RIL {
                     // The pointers must be created in the constructor before this call, because
                     // RIL may invoke either callback as soon as it is initialized. The
                     // notification mask selects which notification classes are delivered.
-                    uint dwRes = RILNative.RIL_Initialize(1, _Instance.ResultCallbackPointer, _Instance.NotifyCallbackPointer, 0x00FF0000, 0, out hRil);
+                    uint dwRes = RILNative.RIL_Initialize(RILNative.RIL_PORT1, _Instance.ResultCallbackPointer, _Instance.NotifyCallbackPointer, RILNative.RIL_NCLASS_ALL, 0, out hRil);
                     if (dwRes != 0)
                     {
                         // Any failure is swallowed by the empty catch below, so callers must check
@@ -174,13 +174,13 @@ namespace TaldeFen.Communication.RIL {
         	
         	// The high word selects the notification class; only call-control and
         	// supplementary-service classes are handled, the rest only logged.
-        	switch (dwCode & 0xFFFF0000u) 
+        	switch (dwCode & RILNative.NCLASS_FROM_NOTIFICATION) 
         	{
-        		case 0x00010000u:
+        		case RILNative.RIL_NCLASS_CALLCTRL:
 	        		msg += "CALLCTRL ";
 	        		switch (dwCode)
 	        		{
-	        			case 0x0001000Bu:
+	        			case RILNative.RIL_NOTIFY_CALLPROGRESSINFO:
 		        			msg += "CALLPROGRESSINFO ";
 							
 							try
@@ -190,23 +190,23 @@ namespace TaldeFen.Communication.RIL {
 			                    RILCALLINFO progressInfo = (RILCALLINFO)Marshal.PtrToStructure(lpData, typeof(RILCALLINFO));
 			                    // Status is read only when the params bit for it is set, otherwise
 			                    // dwStatus holds no valid value.
-			                    if ((progressInfo.dwParams & 0x04u) == 0x04u)
+			                    if ((progressInfo.dwParams & RILNative.RIL_PARAM_CI_STATUS) == RILNative.RIL_PARAM_CI_STATUS)
 			                    {
 			                        msg += "CALL ";
 			                        switch (progressInfo.dwStatus)
 			                        {
-			                            case 5u:
+			                            case RILNative.RIL_CALLSTAT_INCOMING:
 			                                msg += "Incoming";
 			                                // An incoming event is raised only when both the
 			                                // address bit and the ID bit are set, so sAddress and
 			                                // dwID are both meaningful.
-			                                if ((progressInfo.dwParams & 0x20u) != 0 && (progressInfo.dwParams & 0x01u) != 0)
+			                                if ((progressInfo.dwParams & RILNative.RIL_PARAM_CI_ADDRESS) != 0 && (progressInfo.dwParams & RILNative.RIL_PARAM_CI_ID) != 0)
 											{ RaiseIncomingCallEvent(progressInfo.raAddress.sAddress, progressInfo.dwID, CallType.CallStatIncoming); }
 			                                break;
 			                            
-			                            case 6u:
+			                            case RILNative.RIL_CALLSTAT_WAITING:
 			                                msg += "Waiting";
-			                                if ((progressInfo.dwParams & 0x20u) != 0 && (progressInfo.dwParams & 0x01u) != 0)
+			                                if ((progressInfo.dwParams & RILNative.RIL_PARAM_CI_ADDRESS) != 0 && (progressInfo.dwParams & RILNative.RIL_PARAM_CI_ID) != 0)
 			                                { RaiseIncomingCallEvent(progressInfo.raAddress.sAddress, progressInfo.dwID, CallType.CallStatWaiting); }
 			                                break;
 
@@ -215,14 +215,14 @@ namespace TaldeFen.Communication.RIL {
 			                                break;
 			                        }
 			                    }
-			                    else if ((progressInfo.dwParams & 0x80u) == 0x80u)
+			                    else if ((progressInfo.dwParams & RILNative.RIL_PARAM_CI_CPISTATUS) == RILNative.RIL_PARAM_CI_CPISTATUS)
 			                    {
 			                        msg += "CPI ";
 			                        switch (progressInfo.dwStatus)
 			                        {
-			                            case 2u:
+			                            case RILNative.RIL_CPISTAT_NEW_INCOMING:
 			                                msg += "NewIncoming";
-			                                if ((progressInfo.dwParams & 0x20u) != 0 && (progressInfo.dwParams & 0x01u) != 0)
+			                                if ((progressInfo.dwParams & RILNative.RIL_PARAM_CI_ADDRESS) != 0 && (progressInfo.dwParams & RILNative.RIL_PARAM_CI_ID) != 0)
 			                                { RaiseIncomingCallEvent(progressInfo.raAddress.sAddress, progressInfo.dwID, CallType.CpiStatNewIncoming); }
 			                                break;
 			                        }
@@ -240,16 +240,16 @@ namespace TaldeFen.Communication.RIL {
         		break;
         		
         		
-        		case 0x00080000u:
+        		case RILNative.RIL_NCLASS_SUPSERVICE:
 	        		msg += "SUPSERVICE ";
 	        		switch (dwCode)
 	        		{
-	        			case 0x00080001u:
+	        			case RILNative.RIL_NOTIFY_CALLERID:
 		        			msg += "CALLERID ";
 			                try
 			                {
 			                    RILREMOTEPARTYINFO callerInfo = (RILREMOTEPARTYINFO)Marshal.PtrToStructure(lpData, typeof(RILREMOTEPARTYINFO));
-			                    if ((callerInfo.dwParams & 0x01u) != 0)
+			                    if ((callerInfo.dwParams & RILNative.RIL_PARAM_RPI_ADDRESS) != 0)
 			                    { RaiseIncomingCallEvent(callerInfo.raAddress.sAddress, 1, CallType.SuppNotifyCallerID); }
 			                    msg += " " + callerInfo.wszDescription + "," + callerInfo.raAddress.sAddress;
 			                }
@@ -259,13 +259,13 @@ namespace TaldeFen.Communication.RIL {
 			                }
 			                break;
 
-			            case 0x00080003u:
+			            case RILNative.RIL_NOTIFY_CALLWAITING:
 			                msg += "CALLWAITING ";
 
 			                try
 			                {
 			                    RILCALLWAITINGINFO callerInfo = (RILCALLWAITINGINFO)Marshal.PtrToStructure(lpData, typeof(RILCALLWAITINGINFO));
-			                    if ((callerInfo.dwParams & 0x02u) != 0)
+			                    if ((callerInfo.dwParams & RILNative.RIL_PARAM_CWI_CALLERINFO) != 0)
 			                    { RaiseIncomingCallEvent(callerInfo.rrpiCallerInfo.raAddress.sAddress, 2, CallType.SuppNotifyCallWaiting); }
 			                    msg += " " + callerInfo.rrpiCallerInfo.wszDescription + "," + callerInfo.rrpiCallerInfo.raAddress.sAddress;
 			                }
@@ -298,7 +298,7 @@ namespace TaldeFen.Communication.RIL {
 
             // Only results with code 1 are processed; failed or other result codes are dropped,
             // leaving the waiting command to time out.
-            if (dwCode != 1)
+            if (dwCode != (uint)RIL_RESULT.OK)
             {
                 return;
             }
@@ -387,7 +387,7 @@ namespace TaldeFen.Communication.RIL {
                     bool found = true;
                     for (int j = 0; j < newList.Count; j++)
                     {
-                        RILCALLINFO info = (RILCALLINFO)newList[j];
+                        RILCALLINFO info = newList[j];
                         found = activeCall.Equals(info.raAddress.sAddress);
                         if (found) { break; }
                     }
@@ -397,19 +397,19 @@ namespace TaldeFen.Communication.RIL {
                 }
                 for (int i = 0; i < newList.Count; i++)
                 {
-                    RILCALLINFO info = (RILCALLINFO)newList[i];
-                    if ((info.dwParams & 0x04u) == 0x04u)
+                    RILCALLINFO info = newList[i];
+                    if ((info.dwParams & RILNative.RIL_PARAM_CI_STATUS) == RILNative.RIL_PARAM_CI_STATUS)
                     {
                         //CIS_INCOMING  5 --- CIS_WAITING   6
-                        if (info.dwStatus == 5u)
+                        if (info.dwStatus == RILNative.RIL_CALLSTAT_INCOMING)
                         { RaiseIncomingCallEvent(info.raAddress.sAddress, info.dwID, CallType.CallStatIncoming); }
-                        else if (info.dwStatus == 6u)
+                        else if (info.dwStatus == RILNative.RIL_CALLSTAT_WAITING)
                         { RaiseIncomingCallEvent(info.raAddress.sAddress, info.dwID, CallType.CallStatWaiting); }
                     }
-                    else if ((info.dwParams & 0x80u) == 0x80u)
+                    else if ((info.dwParams & RILNative.RIL_PARAM_CI_CPISTATUS) == RILNative.RIL_PARAM_CI_CPISTATUS)
                     {
                         //  RIL_CPI_NEWINCOMING  
-                        if (info.dwStatus == 2u)
+                        if (info.dwStatus == RILNative.RIL_CPISTAT_NEW_INCOMING)
                         { RaiseIncomingCallEvent(info.raAddress.sAddress, info.dwID, CallType.CpiStatNewIncoming); }
                     }
                 }
@@ -489,7 +489,7 @@ namespace TaldeFen.Communication.RIL {
         /// </summary>
         /// <param name="CallId">Call identifier to drop</param>
         /// <returns>DropCall operation result</returns>
-        internal bool DropCall(uint CallId) { return DropCall(CallId, 1); }
+        internal bool DropCall(uint CallId) { return DropCall(CallId, RILNative.RIL_CALLCMD_RELEASEHELD); }
 
         /// <summary>
         /// Drop a specific call
@@ -533,10 +533,10 @@ namespace TaldeFen.Communication.RIL {
                 {
                     // Ready state is trusted only when its params bit is set; otherwise the radio
                     // is reported absent.
-                    if ((equipmentState.dwParams & 0x04u) == 0x04u)
+                    if ((equipmentState.dwParams & RILNative.RIL_PARAM_EQUIPMENTSTATE_READYSTATE) == RILNative.RIL_PARAM_EQUIPMENTSTATE_READYSTATE)
                     {
-                        result = ((equipmentState.dwReadyState & 0x01u) ==
-0x01u);
+                        result = ((equipmentState.dwReadyState & (uint)RIL_EQUIPMENT_READY_STATE.INITIALIZED) ==
+(uint)RIL_EQUIPMENT_READY_STATE.INITIALIZED);
                     }
                 }
                 return result;
@@ -563,7 +563,7 @@ namespace TaldeFen.Communication.RIL {
                 rilCmdUserIdentityInfo.Type = RIL_CMD_TYPE.USERIDENTITY;
                 // Waits up to about 4 seconds in 100 ms steps for the result callback to clear
                 // Type.
-                for (int i = 0; i < 4000; i += 100)
+                for (int i = 0; i < RILNative.RIL_FUNCTION_TIMEOUT; i += 100)
                 {
                     if (rilCmdUserIdentityInfo.Type == RIL_CMD_TYPE.NONE) { break; }
                     Thread.Sleep(100);
@@ -590,7 +590,7 @@ namespace TaldeFen.Communication.RIL {
                 rilCmdEquipmentState.Result = RIL_RESULT.ERROR;
                 rilCmdEquipmentState.Id = (int)hrCmdID; 
                 rilCmdEquipmentState.Type = RIL_CMD_TYPE.EQUIPMENTSTATE;
-                for (int i = 0; i < 4000; i += 100)
+                for (int i = 0; i < RILNative.RIL_FUNCTION_TIMEOUT; i += 100)
                 {
                     if (rilCmdEquipmentState.Type == RIL_CMD_TYPE.NONE) { break; }
                     Thread.Sleep(100);
@@ -618,7 +618,7 @@ namespace TaldeFen.Communication.RIL {
                 rilCmdEquipmentInfo.Result = RIL_RESULT.ERROR;
                 rilCmdEquipmentInfo.Id = (int)hrCmdID;
                 rilCmdEquipmentInfo.Type = RIL_CMD_TYPE.EQUIPMENTINFO;
-                for (int i = 0; i < 4000; i += 100)
+                for (int i = 0; i < RILNative.RIL_FUNCTION_TIMEOUT; i += 100)
                 {
                     if (rilCmdEquipmentInfo.Type == RIL_CMD_TYPE.NONE) { break; }
                     Thread.Sleep(100);
