@@ -67,7 +67,7 @@ namespace PDF_Scanner
 
         }
 
-        public delegate void AddImage(Bitmap myString);
+        public delegate void AddImage(Bitmap bitmap);
 
         protected override void Dispose(bool disposing)
         {
@@ -332,12 +332,12 @@ namespace PDF_Scanner
                     if ((originalFile.Height > 1280) || (originalFile.Width > 1280))
                     {
                         Bitmap buffer = originalFile.Height > originalFile.Width ? new Bitmap(960, 1280) : new Bitmap(1280, 960);
-                        Graphics drip = Graphics.FromImage(buffer);
-                        drip.DrawImage(originalFile,
+                        Graphics gbuffer = Graphics.FromImage(buffer);
+                        gbuffer.DrawImage(originalFile,
                             new Rectangle(0, 0, buffer.Width, buffer.Height),
                             new Rectangle(0, 0, originalFile.Width, originalFile.Height),
                             GraphicsUnit.Pixel);
-                        drip.Dispose();
+                        gbuffer.Dispose();
                         originalFile.Dispose();
                         buffer.Save(this.pageFile.NameBig, ImageFormat.Jpeg);
                         originalFile = buffer;
@@ -480,8 +480,8 @@ namespace PDF_Scanner
                 ImageFactory factory = new ImageFactory();
                 IImage imgdelbtn;
                 IImage imgzoombtn;
-                factory.CreateImageFromSteam(Assembly.GetExecutingAssembly().GetManifestResourceStream("PDF_Scanner.dlbtn.png"), out imgdelbtn);
-                factory.CreateImageFromSteam(Assembly.GetExecutingAssembly().GetManifestResourceStream("PDF_Scanner.zoombtn.png"), out imgzoombtn);
+                factory.CreateImageFromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream("PDF_Scanner.dlbtn.png"), out imgdelbtn);
+                factory.CreateImageFromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream("PDF_Scanner.zoombtn.png"), out imgzoombtn);
                 // AlphaGraphics draws the PNG buttons with their transparency. Plain
                 // Graphics.DrawImage would not blend them.
                 using (AlphaGraphics ag = AlphaGraphics.FromImage(tnFormat))

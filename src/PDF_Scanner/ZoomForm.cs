@@ -26,7 +26,7 @@ namespace PDF_Scanner
     public Bitmap bitmap;
     private PageFile myPageFile;
 
-    bool forceRepaint = false; // If true, forces a ForceRelease/ForceReapaint
+    bool forceRepaint = false; // If true, forces a ForceRelease/ForceRepaint
 
     MainForm mf;
 

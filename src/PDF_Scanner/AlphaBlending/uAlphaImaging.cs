@@ -39,7 +39,7 @@ namespace PDF_Scanner.AlphaBlending
         /// Reads any stream to its end into a buffer, such as a manifest resource stream. The
         /// stream is disposed afterwards.
         /// </summary>
-        public bool CreateImageFromSteam(System.IO.Stream Stream, out IImage Image)
+        public bool CreateImageFromStream(System.IO.Stream Stream, out IImage Image)
         {
             // 读入到byte[]
             using (Stream)
