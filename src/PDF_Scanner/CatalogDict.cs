@@ -17,8 +17,7 @@ namespace PDF_Scanner
     /// </summary>
     public byte[] GetCatalogDict(uint refPageTree, long filePos, out int size)
     {
-      Exception myException = new Exception(" In CatalogDict.GetCatalogDict(), PageTree.objectNum Invalid");
-      if (refPageTree < 1) throw myException;
+      if (refPageTree < 1) throw new Exception(" In CatalogDict.GetCatalogDict(), PageTree.objectNum Invalid");
       catalog = String.Format("{0} 0 obj<</Type /Catalog/Lang(EN-US)/Pages {1} 0 R>>\rendobj\r", objectNum, refPageTree);
       return GetUTF8Bytes(catalog, filePos, out size);
     }

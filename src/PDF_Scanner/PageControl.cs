@@ -193,8 +193,7 @@ namespace PDF_Scanner
             {
                 // This assumes the page sits two levels below the SmoothListbox, inside its items
                 // panel. It returns null if the page is not parented that way.
-                SmoothListbox me = this.Parent.Parent as SmoothListbox;
-                return (me);
+                return this.Parent.Parent as SmoothListbox;
             }
 
             set

@@ -107,9 +107,7 @@ namespace PDF_Scanner
     /// </summary>
     public int CompareTo(object obj)
     {
-      int compareVal = 0;
-      compareVal = this.objNum.CompareTo(((ObjectList)obj).objNum);
-      return compareVal;
+      return this.objNum.CompareTo(((ObjectList)obj).objNum);
     }
   }
 }

@@ -310,7 +310,7 @@ namespace PDF_Scanner
             }
 
             // Align the list to a whole page
-            double fraction = (double)itemsPanel.Top / (double)this.Height - itemsPanel.Top / this.Height;
+            double fraction = (double)itemsPanel.Top / this.Height - itemsPanel.Top / this.Height;
             // The fractional page offset, because the integer division truncates toward zero.
             // Example: Top -250 with Height 200 gives -1.25 - (-1) = -0.25.
             if (fraction != 0d && pushAside == -1)
@@ -361,7 +361,7 @@ namespace PDF_Scanner
                 // Assumes each item is one control Height tall. Example: Top -450 with Height 200
                 // gives 2.25, which rounds to 2. The result is clamped to the item range and is -1
                 // only when the list is empty.
-                int index = (int)Math.Round((double)(-itemsPanel.Top) / (double)this.Height);
+                int index = (int)Math.Round((double)(-itemsPanel.Top) / this.Height);
                 if (index < 0)
                 {
                     return 0;

@@ -250,8 +250,8 @@ namespace PDF_Scanner
       {
         // Velocity is in pixels per second: a last step of 5 px gives 250; 12 px gives 600,
         // clamped to 500.
-        velocityX = Math.Min(Math.Max(dragDistanceFactor * (float)draggedDistance, -maxVelocity), maxVelocity);
-        velocityY = Math.Min(Math.Max(dragDistanceFactor * (float)draggedDistanceY, -maxVelocity), maxVelocity);
+        velocityX = Math.Min(Math.Max(dragDistanceFactor * draggedDistance, -maxVelocity), maxVelocity);
+        velocityY = Math.Min(Math.Max(dragDistanceFactor * draggedDistanceY, -maxVelocity), maxVelocity);
         draggedDistance = 0;
         DoAutomaticMotion();
       }
@@ -315,19 +315,19 @@ namespace PDF_Scanner
           // Snap-back moves 30% of the gap per tick, at least 1 px. A gap of 20 gives 6 px, then
           // 14 gives 4 px. If the image is narrower than the form, both edge checks are true and
           // the later one wins.
-          distanceX = -Math.Max(1, (int)(snapBackFactor * (float)(pictureBox.Left)));
+          distanceX = -Math.Max(1, (int)(snapBackFactor * pictureBox.Left));
         }
         if(pictureBox.Right < this.ClientSize.Width)
         {
-          distanceX = Math.Max(1, (int)(snapBackFactor * (float)(this.ClientSize.Width - pictureBox.Right)));
+          distanceX = Math.Max(1, (int)(snapBackFactor * (this.ClientSize.Width - pictureBox.Right)));
         }
         if(pictureBox.Top > 0)
         {
-          distanceY = -Math.Max(1, (int)(snapBackFactor * (float)(pictureBox.Top)));
+          distanceY = -Math.Max(1, (int)(snapBackFactor * pictureBox.Top));
         }
         if(pictureBox.Bottom < this.ClientSize.Height)
         {
-          distanceY = Math.Max(1, (int)(snapBackFactor * (float)(this.ClientSize.Height - pictureBox.Bottom)));
+          distanceY = Math.Max(1, (int)(snapBackFactor * (this.ClientSize.Height - pictureBox.Bottom)));
         }
         ScrollItems((int)distanceX, (int)distanceY);
       }

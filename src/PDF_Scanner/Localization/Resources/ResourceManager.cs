@@ -201,9 +201,8 @@ namespace PDF_Scanner.Localization.Resources
                     throw new ArgumentException();
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string msg = e.Message;
                 if (txt == null || txt.Length == 0)
                 {
                     txt = name;
