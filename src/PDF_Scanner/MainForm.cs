@@ -524,15 +524,15 @@ namespace PDF_Scanner
 
         private void timer1_Tick(object sender, EventArgs e)
         {
-            string Tekst = string.Empty;
+            string text = string.Empty;
             // The title shows the selected position, counting from 1, over the page count. With
             // nothing selected it reads 0/N.
-            Tekst += (smoothListbox.SelectedItem+1).ToString();
-            Tekst += "/";
+            text += (smoothListbox.SelectedItem+1).ToString();
+            text += "/";
             int numberOfItems = smoothListbox.Items.Count;
-            Tekst += numberOfItems.ToString();
+            text += numberOfItems.ToString();
 
-            this.Text = Tekst + " " + Localization.Strings.Language.GetString(Localization.Strings.PDF_Scanner_Str);
+            this.Text = text + " " + Localization.Strings.Language.GetString(Localization.Strings.PDF_Scanner_Str);
             if (numberOfItems == 0)
             {
                 labelInstructions.Visible = true;
@@ -845,9 +845,9 @@ namespace PDF_Scanner
             if (res == DialogResult.OK)
             {
                 List<PageFile> FileList = new List<PageFile>();
-                foreach (Page pom in smoothListbox.Items)
+                foreach (Page p in smoothListbox.Items)
                 {
-                    FileList.Add(pom.pageFile);
+                    FileList.Add(p.pageFile);
                 }
                 Cursor.Current = Cursors.WaitCursor;
                 // DoEvents lets the wait cursor show before CreatePDF blocks the UI thread.
@@ -886,9 +886,9 @@ namespace PDF_Scanner
             string emailPath;
             int counter = 0;
             List<PageFile> FileList = new List<PageFile>();
-            foreach (Page pom in smoothListbox.Items)
+            foreach (Page p in smoothListbox.Items)
             {
-                FileList.Add(pom.pageFile);
+                FileList.Add(p.pageFile);
             }
             // This picks the first name from Document1.pdf upward that does not exist yet, so an
             // earlier attachment is never overwritten.
